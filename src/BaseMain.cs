@@ -16,8 +16,7 @@ namespace VoidFieldsNullFix
         {
             // Log must be initialized first, since hook failures write to it.
             Log.Init(Logger);
-            Main main = new Main();
-            main.Initialize();
+            new Main().Initialize();
         }
     }
 }
