@@ -15,8 +15,7 @@ namespace VoidFieldsNullFix.Changes
         public void IL_EndRound(ILContext il)
         {
             ILCursor c = new ILCursor(il);
-            var cursorEntry = MoveType.After;
-            if (c.TryGotoNext(cursorEntry,
+            if (c.TryGotoNext(MoveType.After,
                 x => x.MatchCallvirt(typeof(HealthComponent), nameof(HealthComponent.Suicide))))
             {
                 // The instruction after Suicide becomes the branch target, so the original kill
@@ -24,7 +23,7 @@ namespace VoidFieldsNullFix.Changes
                 c.MoveAfterLabels();
                 var Label = c.Next;
 
-                if (c.TryGotoPrev(cursorEntry,
+                if (c.TryGotoPrev(MoveType.After,
                     x => x.MatchLdcI4(2)))
                 {
                     // Steps back one instruction from the match so the inserted code lands ahead
