@@ -21,7 +21,7 @@ namespace VoidFieldsNullFix.Changes
                 // The instruction after Suicide becomes the branch target, so the original kill
                 // loop is jumped over.
                 c.MoveAfterLabels();
-                var Label = c.Next;
+                var target = c.Next;
 
                 if (c.TryGotoPrev(MoveType.After,
                     x => x.MatchLdcI4(2)))
@@ -56,7 +56,7 @@ namespace VoidFieldsNullFix.Changes
                         lore.Fire();
                     });
                     // Jumps past the original Suicide call, so it is never reached.
-                    c.Emit(Mono.Cecil.Cil.OpCodes.Br, Label);
+                    c.Emit(Mono.Cecil.Cil.OpCodes.Br, target);
                 }
                 else
                 {
