@@ -24,7 +24,7 @@ namespace VoidFieldsNullFix.Changes
                 var target = c.Next;
 
                 if (c.TryGotoPrev(MoveType.After,
-                    x => x.MatchLdcI4(2)))
+                    x => x.MatchLdcI4((int)TeamIndex.Monster)))
                 {
                     // Steps back one instruction from the match so the inserted code lands ahead
                     // of the kill sequence.
